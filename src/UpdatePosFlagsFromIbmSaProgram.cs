@@ -138,7 +138,7 @@ namespace UpdatePosFlagsFromIbmSa
                         }
                     }
 
-                    if (ca.CommandLineParser.Params["f"].Contains("3") ||
+                    if (ca.CommandLineParser.Params["f"].Contains("4") ||
                         ca.CommandLineParser.Params["f"].Contains("0"))
                     {
                         if (pse.QhpQualifiedHealthcareItem != itr.FsaQhpItem)
@@ -148,7 +148,7 @@ namespace UpdatePosFlagsFromIbmSa
                         }
                     }
 
-                    if (ca.CommandLineParser.Params["f"].Contains("4") ||
+                    if (ca.CommandLineParser.Params["f"].Contains("3") ||
                         ca.CommandLineParser.Params["f"].Contains("0"))
                     {
                         if (pse.RxPrescriptionItem != itr.FsaRxItem)

@@ -1,0 +1,6 @@
+namespace SmartGrocer.Shared.Dal.HelperClasses;
+
+public enum ConnectionType
+{
+    ssRprt
+}

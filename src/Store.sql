@@ -1,0 +1,3 @@
+CREATE TABLE Setting (Name TEXT PRIMARY KEY, Value TEXT);
+CREATE TABLE ProductStore (Upc TEXT PRIMARY KEY, Wic INTEGER DEFAULT 0, WicCvv INTEGER DEFAULT 0,
+    QhpQualifiedHealthcareItem INTEGER DEFAULT 0, RxPrescriptionItem INTEGER DEFAULT 0, AuditSource TEXT);
