@@ -26,7 +26,7 @@ public class ProgramTests
     [InlineData("xxClientServer", 56, "-f 0", 255, "Requested value 'xxClientServer'", Unchanged)]
     [InlineData("csClientServer", 56, "-f 12", 0, "", "11001 00000 11110")]
     [InlineData("csClientServer", 56, "-f 3", 0, "", "00101 00000 11011")]
-    [InlineData("ssSingleStore", 46, "-f 0", 0, "", "11111 00000 11001")]
+    [InlineData("ssSingleStore", 46, "-f 0", 0, "", "11111 00000 11011")]
     public void Runs(string storeType, int recordLength, string args, int exitCode, string shown, string products)
     {
         Store(storeType, recordLength);
@@ -50,9 +50,9 @@ public class ProgramTests
     {
         Sql(File.ReadAllText("Store.sql") + "INSERT INTO Setting VALUES ('StoreType', $0), " +
             "('Pos_Ibm_SaItemRecordLength', $1), ('Pos_Ibm_ItemFile', 'items.dat');" +
-            "INSERT INTO ProductStore (Upc) VALUES ('0077777777770'), ('0000000000000');" +
+            "INSERT INTO ProductStore (Upc) VALUES ('0041331003100'), ('0000000000000');" +
             "INSERT INTO ProductStore VALUES ('0012345678905', 1, 1, 1, 1, NULL)", storeType, "Rec" + recordLength + "Byte");
-        var items = new[] { "0077777777770f", "00123456789003", "0000000000000f", "0036000291450f" };
+        var items = new[] { "0041331003100f", "00123456789007", "0000000000000f", "0036000291450f" };
         File.WriteAllBytes(Path.Combine(_dir, "items.dat"),
             items.SelectMany(item => Convert.FromHexString(item.PadRight(2 * recordLength, '0'))).ToArray());
     }
